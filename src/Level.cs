@@ -1491,7 +1491,7 @@ public class Level : CMDLevel
                 SetCursorColor(SkinBlackNote);
                 Log(IsChinese ? 24 : 22, 1, BlackNoteString);
                 SetCursorColor(SkinWhiteNote);
-                Log(IsChinese ? 27 : 22, 1, WhiteNoteString);
+                Log(IsChinese ? 27 : 25, 1, WhiteNoteString);
                 SetCursorColor(SkinUIFontAlt);
                 Log(IsChinese ? 24 : 22, 2, blackTurn ? "▲   " : "   ▲");
 

@@ -1,0 +1,6 @@
+public enum AIDifficulty
+{
+    Easy = 0,
+    Normal = 1,
+    Hard = 2,
+}

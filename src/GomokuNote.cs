@@ -1,0 +1,6 @@
+public enum GomokuNote
+{
+    None,
+    Black,
+    White,
+}
