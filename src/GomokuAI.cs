@@ -184,7 +184,7 @@ public static class GomokuAI
             {
                 for (int y = 0; y < size; y++)
                 {
-                    // Only the cell before a shape is off the shape's colour, so each shape is met once.
+                    // A shape is counted from its first stone only, so each shape is met once.
                     if (IsNote(notes, x - dx, y - dy, note))
                     {
                         continue;

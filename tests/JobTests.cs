@@ -118,8 +118,8 @@ public class JobTests : IDisposable
         Assert.Contains("●  ○", Row(host, 1));
 
         Place(host, 9, 9);
-        Assert.Single(Board(host).Where(c => c == '○'));
-        Assert.Single(Board(host).Where(c => c == '●'));
+        Assert.Single(Board(host), c => c == '○');
+        Assert.Single(Board(host), c => c == '●');
     }
 
     [Fact]
