@@ -161,7 +161,10 @@ public class Host
         return sb.ToString();
     }
 
-    private Image[,] Cells(string containerName)
+    /// <summary>
+    /// The grid's images of one layer ("Foreground" or "Background"), indexed [x, y] with y = 0 at the bottom.
+    /// </summary>
+    public Image[,] Cells(string containerName)
     {
         Image[,] cells = new Image[level.Width, level.Height];
         for (int i = 0; i < level.transform.childCount; i++)

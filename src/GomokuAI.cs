@@ -138,25 +138,14 @@ public static class GomokuAI
         {
             int dx = DIRECTIONS[d, 0];
             int dy = DIRECTIONS[d, 1];
-            int hx = x;
-            int hy = y;
-            while (IsNote(notes, hx + dx, hy + dy, note))
-            {
-                hx += dx;
-                hy += dy;
-            }
-
-            int num = 1;
-            while (IsNote(notes, hx - dx * num, hy - dy * num, note))
-            {
-                num++;
-            }
+            int forward = CountFrom(notes, x, y, dx, dy, note);
+            int num = forward + 1 + CountFrom(notes, x, y, -dx, -dy, note);
 
             if (num > max)
             {
                 max = num;
-                headX = hx;
-                headY = hy;
+                headX = x + dx * forward;
+                headY = y + dy * forward;
                 deltaX = dx;
                 deltaY = dy;
             }
@@ -192,11 +181,7 @@ public static class GomokuAI
 
                     if (notes[x, y] == note)
                     {
-                        int num = 1;
-                        while (IsNote(notes, x + dx * num, y + dy * num, note))
-                        {
-                            num++;
-                        }
+                        int num = 1 + CountFrom(notes, x, y, dx, dy, note);
 
                         bool headOpen = IsNote(notes, x - dx, y - dy, GomokuNote.None);
                         bool tailOpen = IsNote(notes, x + dx * num, y + dy * num, GomokuNote.None);
@@ -318,16 +303,8 @@ public static class GomokuAI
         {
             int dx = DIRECTIONS[d, 0];
             int dy = DIRECTIONS[d, 1];
-            int forward = 1;
-            while (IsNote(notes, x + dx * forward, y + dy * forward, note))
-            {
-                forward++;
-            }
-            int backward = 1;
-            while (IsNote(notes, x - dx * backward, y - dy * backward, note))
-            {
-                backward++;
-            }
+            int forward = 1 + CountFrom(notes, x, y, dx, dy, note);
+            int backward = 1 + CountFrom(notes, x, y, -dx, -dy, note);
 
             int num = forward + backward - 1;
             int open = (IsNote(notes, x + dx * forward, y + dy * forward, GomokuNote.None) ? 1 : 0) + (IsNote(notes, x - dx * backward, y - dy * backward, GomokuNote.None) ? 1 : 0);
@@ -363,6 +340,19 @@ public static class GomokuAI
             }
         }
         return gaps == 1;
+    }
+
+    /// <summary>
+    /// How many stones of that note follow (x, y) in a row along (dx, dy), (x, y) itself not counted.
+    /// </summary>
+    private static int CountFrom(GomokuNote[,] notes, int x, int y, int dx, int dy, GomokuNote note)
+    {
+        int num = 0;
+        while (IsNote(notes, x + dx * (num + 1), y + dy * (num + 1), note))
+        {
+            num++;
+        }
+        return num;
     }
 
     private static void Mark(bool[,,] marks, int d, int x, int y, int dx, int dy, int num)

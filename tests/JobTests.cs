@@ -54,20 +54,9 @@ public class JobTests : IDisposable
         host.Tap(14, 17);
     }
 
-    private static Image Cell(Level level, string layer, int x, int row)
+    private static Image Cell(Host host, string layer, int x, int row)
     {
-        for (int i = 0; i < level.transform.childCount; i++)
-        {
-            Transform container = level.transform.GetChild(i);
-            for (int j = 0; container.name == layer && j < container.childCount; j++)
-            {
-                if (container.GetChild(j).name == x + "_" + (level.Height - row - 1))
-                {
-                    return container.GetChild(j).GetComponent<Image>();
-                }
-            }
-        }
-        return null;
+        return host.Cells(layer)[x, host.Level.Height - row - 1];
     }
 
     [Fact]
@@ -272,14 +261,14 @@ public class JobTests : IDisposable
         Assert.Equal("A    BC", Row(host, 0).TrimEnd());
         Assert.Equal("      D E", Row(host, 1).TrimEnd());
         Assert.StartsWith("(x@ ", Row(host, 3));
-        Assert.Equal(new Color(1f, 0f, 0f, 1f), Cell(level, "Foreground", 6, 1).color);
-        Assert.Equal(new Color(0f, 0f, 1f, 1f), Cell(level, "Background", 3, 3).color);
-        Assert.Equal(Color.clear, Cell(level, "Background", 5, 3).color);
+        Assert.Equal(new Color(1f, 0f, 0f, 1f), Cell(host, "Foreground", 6, 1).color);
+        Assert.Equal(new Color(0f, 0f, 1f, 1f), Cell(host, "Background", 3, 3).color);
+        Assert.Equal(Color.clear, Cell(host, "Background", 5, 3).color);
 
         level.LogBG(0, 5, "(3)R-G");
-        Assert.Equal(new Color(1f, 0f, 0f, 1f), Cell(level, "Background", 2, 5).color);
-        Assert.Equal(Color.clear, Cell(level, "Background", 3, 5).color);
-        Assert.Equal(new Color(0f, 1f, 0f, 1f), Cell(level, "Background", 4, 5).color);
+        Assert.Equal(new Color(1f, 0f, 0f, 1f), Cell(host, "Background", 2, 5).color);
+        Assert.Equal(Color.clear, Cell(host, "Background", 3, 5).color);
+        Assert.Equal(new Color(0f, 1f, 0f, 1f), Cell(host, "Background", 4, 5).color);
 
         host.Tap(7, 4);
         Assert.Equal((7, 4), (level.PointerX, level.PointerY));
