@@ -1618,15 +1618,14 @@ public class Level : CMDLevel
         }
 
         Clear(l, r, u, d);
+        if (lastAdSuccessed != null && lastAdSuccessed.Value)
+        {
+            Earn(reward);
+        }
         PaintCoin();
 
         yield return ConfirmWindow(false, lastAdSuccessed != null && lastAdSuccessed.Value ? (IsChinese ? "完成广告,获得金币" + reward + "个." : "AD done. Got " + reward + " coins.") : (IsChinese ? "广告失败,未获得广告金币." : "AD failed. No ad coins."), IsChinese ? " 确 认 " : " O K ", string.Empty, IsChinese ? 2 : 0, 0, () =>
         {
-            if (lastAdSuccessed != null && lastAdSuccessed.Value)
-            {
-                Earn(reward);
-            }
-
             Beep(5, 0.5f);
         },
         null, fullScreen ? -3 : 0, false);

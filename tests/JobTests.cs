@@ -214,6 +214,12 @@ public class JobTests : IDisposable
         host.Tap(31, 21);
         Assert.Contains("Coin 70", Row(host, 29));
         Assert.DoesNotContain("Coin +20", Row(host, 29));
+
+        // Closing the result window with the back key still keeps the coins.
+        host = new Host();
+        host.Tap(2, 29);
+        host.Esc();
+        Assert.Contains("Coin 90", Row(host, 29));
     }
 
     [Fact]
@@ -274,5 +280,11 @@ public class JobTests : IDisposable
         Assert.Equal((7, 4), (level.PointerX, level.PointerY));
         Assert.True(level.CheckTouch(6, 7, 5, 4));
         Assert.False(level.CheckTouch(8, 9, 4, 4));
+
+        int held = 0;
+        level.OnTouch = touch => held++;
+        Engine.Touches.Add(new Touch { phase = TouchPhase.Stationary });
+        Engine.Frame();
+        Assert.Equal(1, held);
     }
 }

@@ -179,6 +179,10 @@ namespace RenriRen.CMDFramework {
                         case TouchPhase.Moved:
                             if (onTouchMove != null) { onTouchMove(touch); }//执行持续被触摸
                             break;
+
+                        case TouchPhase.Stationary:
+                            if (onTouch != null) { onTouch(touch); }
+                            break;
                     }
 
                 }
