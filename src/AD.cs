@@ -17,7 +17,7 @@ public class AD : MonoBehaviour
 
     private void Awake()
     {
-        //步骤3：初始化游戏开启ad
+        //初始化游戏开启ad
         TGSDK.Initialize(APP_ID);
         // Show and reward failures both go to OnAdFail; only a granted reward calls OnAdSuccessed.
         TGSDK.AdShowFailedCallback = delegate (string error)
@@ -36,14 +36,14 @@ public class AD : MonoBehaviour
 
     private void Start()
     {
-        //步骤5：预加载广告
+        //预加载广告
          TGSDK.PreloadAd();
        
     }
 
     public void ShowAD()
     {
-        //步骤6：游戏中显示广告
+        //游戏中显示广告
          TGSDK.ShowAd(SCENE_ID);
       
     }
