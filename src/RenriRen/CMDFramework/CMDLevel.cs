@@ -46,8 +46,8 @@ namespace RenriRen.CMDFramework {
         RectTransform rectTransform;
         Camera mainCamera;
 
-        Image[,] charIMGssF;
-        Image[,] charIMGssB;
+        Image[,] foregroundImages;
+        Image[,] backgroundImages;
 
         Dictionary<char, Sprite> charMap;
         Dictionary<char, Sprite2> wideCharMap;
@@ -211,19 +211,17 @@ namespace RenriRen.CMDFramework {
             // Keeps the grid at Width : 2*Height so each cell stays a half-wide rectangle.
             if (arf) { arf.aspectRatio = (float)Width / (Height * 2); }
 
-            charIMGssF = new Image[Width, Height];
-            charIMGssB = new Image[Width, Height];
+            foregroundImages = new Image[Width, Height];
+            backgroundImages = new Image[Width, Height];
 
             for (int x = 0; x < Width; x++) {
                 for (int y = 0; y < Height; y++) {
-                    GameObject tempGOF = new GameObject(x + "_" + y, typeof(Image));
-                    GameObject tempGOB = new GameObject(x + "_" + y, typeof(Image));
-                    charIMGssF[x, y] = tempGOF.GetComponent<Image>();
-                    charIMGssB[x, y] = tempGOB.GetComponent<Image>();
+                    foregroundImages[x, y] = new GameObject(x + "_" + y, typeof(Image)).GetComponent<Image>();
+                    backgroundImages[x, y] = new GameObject(x + "_" + y, typeof(Image)).GetComponent<Image>();
 
 
-                    SetupCharImage(charIMGssF[x, y], x, y, ForegroundContainer);
-                    SetupCharImage(charIMGssB[x, y], x, y, BackgroundContainer);
+                    SetupCharImage(foregroundImages[x, y], x, y, ForegroundContainer);
+                    SetupCharImage(backgroundImages[x, y], x, y, BackgroundContainer);
                 }
             }
             CursorX = 0;
@@ -256,32 +254,32 @@ namespace RenriRen.CMDFramework {
         public void LogChar(char c) {
             // A space erases the foreground cell, leaving the background colour alone.
             if (c == ' ') {
-                charIMGssF[CursorX, FixedCursorY].sprite = null;
-                charIMGssF[CursorX, FixedCursorY].color = Color.clear;
+                foregroundImages[CursorX, FixedCursorY].sprite = null;
+                foregroundImages[CursorX, FixedCursorY].color = Color.clear;
 
                 CursorX += cursorPushDir.x;
                 CursorY += cursorPushDir.y;
             } else if (charMap.ContainsKey(c)) {
-                charIMGssF[CursorX, FixedCursorY].sprite = charMap[c];
-                charIMGssF[CursorX, FixedCursorY].color = cursorColor;
+                foregroundImages[CursorX, FixedCursorY].sprite = charMap[c];
+                foregroundImages[CursorX, FixedCursorY].color = cursorColor;
 
                 CursorX += cursorPushDir.x;
                 CursorY += cursorPushDir.y;
             } else if (wideCharMap.ContainsKey(c)) {
                 // Wide and special glyphs span two cells and advance X by two; at the right edge
                 // both halves land in the last column.
-                charIMGssF[CursorX, FixedCursorY].sprite = wideCharMap[c].A;
-                charIMGssF[CursorX, FixedCursorY].color = wideCharMap[c].A ? cursorColor : Color.clear;
-                charIMGssF[Mathf.Min(CursorX + 1, Width - 1), FixedCursorY].sprite = wideCharMap[c].B;
-                charIMGssF[Mathf.Min(CursorX + 1, Width - 1), FixedCursorY].color = wideCharMap[c].B ? cursorColor : Color.clear;
+                foregroundImages[CursorX, FixedCursorY].sprite = wideCharMap[c].A;
+                foregroundImages[CursorX, FixedCursorY].color = wideCharMap[c].A ? cursorColor : Color.clear;
+                foregroundImages[Mathf.Min(CursorX + 1, Width - 1), FixedCursorY].sprite = wideCharMap[c].B;
+                foregroundImages[Mathf.Min(CursorX + 1, Width - 1), FixedCursorY].color = wideCharMap[c].B ? cursorColor : Color.clear;
 
                 CursorX += cursorPushDir.x * 2;
                 CursorY += cursorPushDir.y;
             } else if (specialCharMap.ContainsKey(c)) {
-                charIMGssF[CursorX, FixedCursorY].sprite = specialCharMap[c].A;
-                charIMGssF[CursorX, FixedCursorY].color = specialCharMap[c].A ? cursorColor : Color.clear;
-                charIMGssF[Mathf.Min(CursorX + 1, Width - 1), FixedCursorY].sprite = specialCharMap[c].B;
-                charIMGssF[Mathf.Min(CursorX + 1, Width - 1), FixedCursorY].color = specialCharMap[c].B ? cursorColor : Color.clear;
+                foregroundImages[CursorX, FixedCursorY].sprite = specialCharMap[c].A;
+                foregroundImages[CursorX, FixedCursorY].color = specialCharMap[c].A ? cursorColor : Color.clear;
+                foregroundImages[Mathf.Min(CursorX + 1, Width - 1), FixedCursorY].sprite = specialCharMap[c].B;
+                foregroundImages[Mathf.Min(CursorX + 1, Width - 1), FixedCursorY].color = specialCharMap[c].B ? cursorColor : Color.clear;
 
                 CursorX += cursorPushDir.x * 2;
                 CursorY += cursorPushDir.y;
@@ -327,7 +325,7 @@ namespace RenriRen.CMDFramework {
 
         public void LogBG(Color color, int count = 1) {
             for (int i = 0; i < count; i++) {
-                charIMGssB[CursorX, FixedCursorY].color = color;
+                backgroundImages[CursorX, FixedCursorY].color = color;
                 CursorX += cursorPushDir.x;
                 CursorY += cursorPushDir.y;
             }
@@ -409,10 +407,10 @@ namespace RenriRen.CMDFramework {
             }
         }
 
-        public void Beep(int i, float muti = 0.5f) {
-            // The note is clamped to 1..7, so 0 never gives silence here; the default muti halves
-            // the ratio, for example note 6 gives 440/261.63*0.5, about 0.84.
-            PlayAudio(BEEP_PITCH_SCALES[Mathf.Clamp(i, 1, 7)] / BEEP_PITCH_SCALES[1] * muti);
+        public void Beep(int i, float multiplier = 0.5f) {
+            // The note is clamped to 1..7, so 0 never gives silence here; the default multiplier
+            // halves the ratio, for example note 6 gives 440/261.63*0.5, about 0.84.
+            PlayAudio(BEEP_PITCH_SCALES[Mathf.Clamp(i, 1, BEEP_PITCH_SCALES.Length - 1)] / BEEP_PITCH_SCALES[1] * multiplier);
         }
 
         public void SetBeepVolume(int volume) {
@@ -436,9 +434,9 @@ namespace RenriRen.CMDFramework {
             d = Mathf.Clamp(d, 0, Height - 1);
             for (int x = l; x <= r; x++) {
                 for (int y = u; y <= d; y++) {
-                    charIMGssF[x, Height - y - 1].sprite = null;
-                    charIMGssF[x, Height - y - 1].color = Color.clear;
-                    charIMGssB[x, Height - y - 1].color = Color.clear;
+                    foregroundImages[x, Height - y - 1].sprite = null;
+                    foregroundImages[x, Height - y - 1].color = Color.clear;
+                    backgroundImages[x, Height - y - 1].color = Color.clear;
                 }
             }
         }
@@ -641,7 +639,7 @@ namespace RenriRen.CMDFramework {
         void BeepChar(char c) {
             if (char.IsDigit(c)) {
                 // Digit 0 plays with pitch 0; 8 and 9 wrap to 0 and 1.
-                PlayAudio(BEEP_PITCH_SCALES[((int)c - '0') % 8] / BEEP_PITCH_SCALES[1] / 2);
+                PlayAudio(BEEP_PITCH_SCALES[(c - '0') % BEEP_PITCH_SCALES.Length] / BEEP_PITCH_SCALES[1] / 2);
             }
         }
 
