@@ -6,12 +6,12 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using RenriRen.CMDFramework;
 
 /// <summary>
-/// Drives the whole game as one coroutine state machine: MainLoop picks a screen from gameMod, and
-/// each screen sets gameMod before it returns.
+/// Drives the whole game as one coroutine state machine: MainLoop picks a screen from gameMode, and
+/// each screen sets gameMode before it returns.
 /// </summary>
 public class Level : CMDLevel
 {
-    private enum GameMod
+    private enum GameMode
     {
         None,
         Single,
@@ -216,7 +216,7 @@ public class Level : CMDLevel
     private bool firstOpen = true;
 
     #region DEFAULT DATA
-    private GameMod gameMod;
+    private GameMode gameMode;
     private GameResult gameResult;
 
     private bool playerIsBlack = true;
@@ -286,26 +286,26 @@ public class Level : CMDLevel
     /// <returns></returns>
     private IEnumerator MainLoop()
     {
-        // Each screen coroutine returns after setting gameMod, so the loop falls through to the
+        // Each screen coroutine returns after setting gameMode, so the loop falls through to the
         // next screen. None means the menu.
         while (true)
         {
-            switch (gameMod)
+            switch (gameMode)
             {
-                case GameMod.None:
+                case GameMode.None:
                     yield return Menu();
                     break;
-                case GameMod.Single:
-                case GameMod.Double:
+                case GameMode.Single:
+                case GameMode.Double:
                     yield return Game();
                     break;
-                case GameMod.Challenge:
+                case GameMode.Challenge:
                     yield return ChallengeSelection();
                     break;
-                case GameMod.Setting:
+                case GameMode.Setting:
                     yield return Setting();
                     break;
-                case GameMod.Shop:
+                case GameMode.Shop:
                     yield return Skinning();
                     break;
             }
@@ -366,7 +366,7 @@ public class Level : CMDLevel
                     playerIsBlack = true;
 
                     touchInButton = true;
-                    gameMod = GameMod.Single;
+                    gameMode = GameMode.Single;
                     break;
                 }
                 else if (CheckTouch(buttonX + 7, buttonX + 13, buttonY, buttonY))
@@ -374,14 +374,14 @@ public class Level : CMDLevel
                     playerIsBlack = false;
 
                     touchInButton = true;
-                    gameMod = GameMod.Single;
+                    gameMode = GameMode.Single;
                     break;
                 }
             }
 
             if (CheckTouch(buttonX, buttonX + 13 - 1, buttonY + 2, buttonY + 2))
             {
-                gameMod = GameMod.Double;
+                gameMode = GameMode.Double;
 
                 touchInButton = true;
                 break;
@@ -389,7 +389,7 @@ public class Level : CMDLevel
 
             if (CheckTouch(buttonX, buttonX + 13 - 1, buttonY + 4, buttonY + 4))
             {
-                gameMod = GameMod.Challenge;
+                gameMode = GameMode.Challenge;
 
                 touchInButton = true;
                 break;
@@ -397,7 +397,7 @@ public class Level : CMDLevel
 
             if (CheckTouch(buttonX - 2, buttonX - 1 + 6, buttonY + 6, buttonY + 6))
             {
-                gameMod = GameMod.Setting;
+                gameMode = GameMode.Setting;
 
                 touchInButton = true;
                 break;
@@ -405,7 +405,7 @@ public class Level : CMDLevel
 
             if (CheckTouch(buttonX + 6 + 1, buttonX + 13 + 1, buttonY + 6, buttonY + 6))
             {
-                gameMod = GameMod.Shop;
+                gameMode = GameMode.Shop;
                 touchInButton = true;
                 break;
             }
@@ -493,25 +493,25 @@ public class Level : CMDLevel
         int w = 13;
 
         // The highlight rectangle is chosen to match the button that was tapped.
-        switch (gameMod)
+        switch (gameMode)
         {
-            case GameMod.Single:
+            case GameMode.Single:
                 x = playerIsBlack ? buttonX - 1 : buttonX + 6 + 1;
                 y = buttonY;
                 w = 7;
                 break;
-            case GameMod.Double:
+            case GameMode.Double:
                 y = buttonY + 2;
                 break;
-            case GameMod.Challenge:
+            case GameMode.Challenge:
                 y = buttonY + 4;
                 break;
-            case GameMod.Setting:
+            case GameMode.Setting:
                 x = buttonX - 2;
                 y = buttonY + 6;
                 w = 8;
                 break;
-            case GameMod.Shop:
+            case GameMode.Shop:
                 x = buttonX + 6 + 1;
                 y = buttonY + 6;
                 w = 8;
@@ -582,7 +582,7 @@ public class Level : CMDLevel
             //检查返回按键
             if (CheckBackButton())
             {
-                gameMod = GameMod.None;
+                gameMode = GameMode.None;
                 Beep(1, 0.5f);
                 yield return BlickBackButton();
                 break;
@@ -767,8 +767,8 @@ public class Level : CMDLevel
             yield return toNextFrame;
         }
 
-        // gameMod is still Challenge here. Game resets it to None when it ends.
-        if (gameMod != GameMod.None)
+        // gameMode is still Challenge here. Game resets it to None when it ends.
+        if (gameMode != GameMode.None)
         {
             yield return Game();
         }
@@ -855,7 +855,7 @@ public class Level : CMDLevel
             //返回按钮
             if (CheckBackButton())
             {
-                gameMod = GameMod.None;
+                gameMode = GameMode.None;
                 Beep(1, 0.5f);
                 yield return BlickBackButton();
                 break;
@@ -953,7 +953,7 @@ public class Level : CMDLevel
             //检查返回按键
             if (CheckBackButton())
             {
-                gameMod = GameMod.None;
+                gameMode = GameMode.None;
                 Beep(1, 0.5f);
                 yield return BlickBackButton();
                 break;
@@ -1137,8 +1137,8 @@ public class Level : CMDLevel
         bool blackTurn = true;
 
         bool repaintFlag = true;
-        bool isSingle = gameMod == GameMod.Single;
-        bool isChallenge = gameMod == GameMod.Challenge;
+        bool isSingle = gameMode == GameMode.Single;
+        bool isChallenge = gameMode == GameMode.Challenge;
 
         bool showStageCursor = false;
         bool firstPlay = true;
@@ -1547,7 +1547,7 @@ public class Level : CMDLevel
             string adButtonLabel = IsChinese ? " 再加" + adReward + "币 " : adReward + " More Coins ";
             string okButtonLabel = IsChinese ? " 确 认 " : " O K ";
 
-            if (gameMod == GameMod.Double)
+            if (gameMode == GameMode.Double)
             {
                 text = gameResult == GameResult.Tie ? "Tie...Nobody is winner." : (gameResult == GameResult.BlackWin ? "Black is winner!!" : "White is winner...");
                 chineseText = gameResult == GameResult.Tie ? "平局" : (gameResult == GameResult.BlackWin ? "黑棋赢了" : "白棋赢了");
@@ -1580,7 +1580,7 @@ public class Level : CMDLevel
         }
 
         undoStack.Clear();
-        gameMod = GameMod.None;
+        gameMode = GameMode.None;
     }
 
     /// <summary>
@@ -1925,7 +1925,7 @@ public class Level : CMDLevel
     /// </summary>
     private void CheckChallengeGoals(bool blackTurn)
     {
-        if (gameMod != GameMod.Challenge)
+        if (gameMode != GameMode.Challenge)
         {
             return;
         }
