@@ -6,7 +6,7 @@ public class AD : MonoBehaviour
     private const string APP_ID = "YOUR_APP_ID";
     private const string SCENE_ID = "YOUR_SCENE_ID";
 
-    public ADResultCallback OnAdSuccessed { get; set; }
+    public ADResultCallback OnAdSucceeded { get; set; }
     public ADResultCallback OnAdFail { get; set; }
     public delegate void ADResultCallback();
 
@@ -19,7 +19,7 @@ public class AD : MonoBehaviour
     {
         //初始化游戏开启ad
         TGSDK.Initialize(APP_ID);
-        // Show and reward failures both go to OnAdFail; only a granted reward calls OnAdSuccessed.
+        // Show and reward failures both go to OnAdFail; only a granted reward calls OnAdSucceeded.
         TGSDK.AdShowFailedCallback = delegate (string error)
         {
             ADFail();
@@ -53,9 +53,9 @@ public class AD : MonoBehaviour
     void ADSuccess()
     {
         //领取奖励
-        if (OnAdSuccessed != null)
+        if (OnAdSucceeded != null)
         {
-            OnAdSuccessed();
+            OnAdSucceeded();
         }
     }
 

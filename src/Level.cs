@@ -231,7 +231,7 @@ public class Level : CMDLevel
     private int stageCursorX;
     private int stageCursorY;
 
-    private bool? lastAdSuccessed;
+    private bool? lastAdSucceeded;
 
     //ATTENTION!
     //DATA LOAD FROM PREF!
@@ -584,7 +584,7 @@ public class Level : CMDLevel
             {
                 gameMode = GameMode.None;
                 Beep(1, 0.5f);
-                yield return BlickBackButton();
+                yield return BlinkBackButton();
                 break;
             }
 
@@ -857,7 +857,7 @@ public class Level : CMDLevel
             {
                 gameMode = GameMode.None;
                 Beep(1, 0.5f);
-                yield return BlickBackButton();
+                yield return BlinkBackButton();
                 break;
             }
 
@@ -955,7 +955,7 @@ public class Level : CMDLevel
             {
                 gameMode = GameMode.None;
                 Beep(1, 0.5f);
-                yield return BlickBackButton();
+                yield return BlinkBackButton();
                 break;
             }
 
@@ -1600,7 +1600,7 @@ public class Level : CMDLevel
         WaitForEndOfFrame toNextFrame = new WaitForEndOfFrame();
 
         // null means the ad is pending. The events hooked up in InitAD set it to true or false.
-        lastAdSuccessed = null;
+        lastAdSucceeded = null;
         ADManager.ShowAD();
 
         Clear(l, r, u, d);
@@ -1609,7 +1609,7 @@ public class Level : CMDLevel
 
         while (true)
         {
-            if (lastAdSuccessed != null)
+            if (lastAdSucceeded != null)
             {
                 break;
             }
@@ -1618,13 +1618,13 @@ public class Level : CMDLevel
         }
 
         Clear(l, r, u, d);
-        if (lastAdSuccessed != null && lastAdSuccessed.Value)
+        if (lastAdSucceeded != null && lastAdSucceeded.Value)
         {
             Earn(reward);
         }
         PaintCoin();
 
-        yield return ConfirmWindow(false, lastAdSuccessed != null && lastAdSuccessed.Value ? (IsChinese ? "完成广告,获得金币" + reward + "个." : "AD done. Got " + reward + " coins.") : (IsChinese ? "广告失败,未获得广告金币." : "AD failed. No ad coins."), IsChinese ? " 确 认 " : " O K ", string.Empty, IsChinese ? 2 : 0, 0, () =>
+        yield return ConfirmWindow(false, lastAdSucceeded != null && lastAdSucceeded.Value ? (IsChinese ? "完成广告,获得金币" + reward + "个." : "AD done. Got " + reward + " coins.") : (IsChinese ? "广告失败,未获得广告金币." : "AD failed. No ad coins."), IsChinese ? " 确 认 " : " O K ", string.Empty, IsChinese ? 2 : 0, 0, () =>
         {
             Beep(5, 0.5f);
         },
@@ -1672,9 +1672,9 @@ public class Level : CMDLevel
         {
             ChallengeConditionData subData = challengeData.ChallengeConditionDatas[i];
             bool done = challengeConditionDone[challengeID][i];
-            string b = GetGoalContent(subData.Condition, subData.Num, !done, (playerIsBlack ? GomokuNote.Black : GomokuNote.White), info);
+            string goal = GetGoalContent(subData.Condition, subData.Num, !done, (playerIsBlack ? GomokuNote.Black : GomokuNote.White), info);
             SetCursorColor(done ? SkinUIHighlight : SkinUIFont);
-            Log(2, u + 5 + i * 2, (done ? "★ " : "☆ ") + b + (done ? " ✔" : string.Empty));
+            Log(2, u + 5 + i * 2, (done ? "★ " : "☆ ") + goal + (done ? " ✔" : string.Empty));
         }
 
         while (true)
@@ -1712,7 +1712,7 @@ public class Level : CMDLevel
     /// <param name="action"></param>
     /// <param name="actionAlt"></param>
     /// <returns></returns>
-    private IEnumerator ConfirmWindow(bool twoActions, string text, string label, string labelAlt, int buttonWidthAdd, int buttonAltWidthAdd, Action action, Action actionAlt, int offsetY = 0, bool hightlightAlt = true)
+    private IEnumerator ConfirmWindow(bool twoActions, string text, string label, string labelAlt, int buttonWidthAdd, int buttonAltWidthAdd, Action action, Action actionAlt, int offsetY = 0, bool highlightAlt = true)
     {
         int u = Height - 18 + offsetY;
         int d = Height;
@@ -1736,9 +1736,9 @@ public class Level : CMDLevel
             Log(buttonX, u + 8, label);
             LogBG(buttonX, u + 8, SkinUIBG, buttonWidth);
 
-            SetCursorColor(hightlightAlt ? SkinUIButtonFont : SkinUIButtonFontAlt);
+            SetCursorColor(highlightAlt ? SkinUIButtonFont : SkinUIButtonFontAlt);
             Log(buttonX + 2 + buttonWidth, u + 8, labelAlt);
-            LogBG(buttonX + 2 + buttonWidth, u + 8, hightlightAlt ? SkinUIHighlight : SkinUIBG, buttonAltWidth);
+            LogBG(buttonX + 2 + buttonWidth, u + 8, highlightAlt ? SkinUIHighlight : SkinUIBG, buttonAltWidth);
 
         }
         else
@@ -2095,8 +2095,8 @@ public class Level : CMDLevel
     private void InitAD()
     {
         // These set the flag that WatchingAD polls each frame.
-        ADManager.OnAdSuccessed += () => { lastAdSuccessed = true; };
-        ADManager.OnAdFail += () => { lastAdSuccessed = false; };
+        ADManager.OnAdSucceeded += () => { lastAdSucceeded = true; };
+        ADManager.OnAdFail += () => { lastAdSucceeded = false; };
     }
     #endregion
     #endregion
@@ -2383,7 +2383,7 @@ public class Level : CMDLevel
         LogBG(1, down ? Height - 2 : 1, SkinUIBG, 8);
     }
 
-    private IEnumerator BlickBackButton(bool down = true)
+    private IEnumerator BlinkBackButton(bool down = true)
     {
         yield return LogBGBlink(1, down ? Height - 2 : 1, 8, 8, SkinUIBG, SkinUIHighlight, 0.4f, 4);
     }
@@ -2539,9 +2539,9 @@ public class Level : CMDLevel
 
     #region CHALLENGE
 
-    private string GetGoalContent(ChallengeCondition condition, int num, bool showPropress, GomokuNote playerNote, GomokuAI.CombleInfo info)
+    private string GetGoalContent(ChallengeCondition condition, int num, bool showProgress, GomokuNote playerNote, GomokuAI.CombleInfo info)
     {
-        string A;
+        string goal;
         string value;
         int size = stageNotes != null ? stageNotes.GetLength(0) : 0;
 
@@ -2549,67 +2549,67 @@ public class Level : CMDLevel
         {
             case ChallengeCondition.None:
             default:
-                A = IsChinese ? "无" : "None";
+                goal = IsChinese ? "无" : "None";
                 value = string.Empty;
                 break;
             case ChallengeCondition.Win:
-                A = IsChinese ? "获胜" : "Be the winner.";
+                goal = IsChinese ? "获胜" : "Be the winner.";
                 value = string.Empty;
                 break;
             case ChallengeCondition.Occupy:
-                A = IsChinese ? "占据棋盘" + num + "%以上空间" : "Occupy " + num + "% room or more.";
+                goal = IsChinese ? "占据棋盘" + num + "%以上空间" : "Occupy " + num + "% room or more.";
                 value = info != null ? " #(" + ((info.NoteNum * 100f / (float)(size * size)).ToString("00.0")) + "%)" : string.Empty;
                 break;
             case ChallengeCondition.OccupyCorner:
-                A = IsChinese ? "占据" + num + "个角落" : "Occupy " + num + " coner.";
+                goal = IsChinese ? "占据" + num + "个角落" : "Occupy " + num + " coner.";
                 value = info != null ? " #(" + GetCornerCount(playerNote) + "/" + num + ")" : string.Empty;
                 break;
             case ChallengeCondition.Comble3:
-                A = IsChinese ? "同时形成" + num + "个三连" : "Make " + num + " combo-3 at same time.";
+                goal = IsChinese ? "同时形成" + num + "个三连" : "Make " + num + " combo-3 at same time.";
                 value = info != null ? " #(" + info.Comble3 + "/" + num + ")" : string.Empty;
                 break;
             case ChallengeCondition.Comble4:
-                A = IsChinese ? "同时形成" + num + "个四连" : "Make " + num + " combo-4 at same time.";
+                goal = IsChinese ? "同时形成" + num + "个四连" : "Make " + num + " combo-4 at same time.";
                 value = info != null ? " #(" + info.Comble4 + "/" + num + ")" : string.Empty;
                 break;
             case ChallengeCondition.Live3:
-                A = IsChinese ? "同时形成" + num + "个活三" : "Make " + num + " live-3 at same time.";
+                goal = IsChinese ? "同时形成" + num + "个活三" : "Make " + num + " live-3 at same time.";
                 value = info != null ? " #(" + info.Live3 + "/" + num + ")" : string.Empty;
                 break;
             case ChallengeCondition.Live4:
-                A = IsChinese ? "同时形成" + num + "个活四" : "Make " + num + " live-4 at same time.";
+                goal = IsChinese ? "同时形成" + num + "个活四" : "Make " + num + " live-4 at same time.";
                 value = info != null ? " #(" + info.Live4 + "/" + num + ")" : string.Empty;
                 break;
             case ChallengeCondition.Dush3:
-                A = IsChinese ? "同时形成" + num + "个冲三" : "Make " + num + " dush-3 at same time.";
+                goal = IsChinese ? "同时形成" + num + "个冲三" : "Make " + num + " dush-3 at same time.";
                 value = info != null ? " #(" + info.Dush3 + "/" + num + ")" : string.Empty;
                 break;
             case ChallengeCondition.Dush4:
-                A = IsChinese ? "同时形成" + num + "个冲四" : "Make " + num + " dush-4 at same time.";
+                goal = IsChinese ? "同时形成" + num + "个冲四" : "Make " + num + " dush-4 at same time.";
                 value = info != null ? " #(" + info.Dush4 + "/" + num + ")" : string.Empty;
                 break;
             case ChallengeCondition.LiveJump3:
-                A = IsChinese ? "同时形成" + num + "个跳三" : "Make " + num + " jump-3 at same time.";
+                goal = IsChinese ? "同时形成" + num + "个跳三" : "Make " + num + " jump-3 at same time.";
                 value = info != null ? " #(" + info.LiveJump3 + "/" + num + ")" : string.Empty;
                 break;
             case ChallengeCondition.LiveJump4:
-                A = IsChinese ? "同时形成" + num + "个跳四" : "Make " + num + " jump-4 at same time.";
+                goal = IsChinese ? "同时形成" + num + "个跳四" : "Make " + num + " jump-4 at same time.";
                 value = info != null ? " #(" + info.LiveJump4 + "/" + num + ")" : string.Empty;
                 break;
             case ChallengeCondition.Live3_Live3:
-                A = IsChinese ? "同时形成" + num + "个双活三" : "Make " + num + " double live-3 at same time.";
+                goal = IsChinese ? "同时形成" + num + "个双活三" : "Make " + num + " double live-3 at same time.";
                 value = info != null ? " #(" + info.Live3_Live3 + "/" + num + ")" : string.Empty;
                 break;
             case ChallengeCondition.Dush4_Live3:
-                A = IsChinese ? "同时形成" + num + "个冲四活三" : "Make " + num + " dush-4-live-3 at same time.";
+                goal = IsChinese ? "同时形成" + num + "个冲四活三" : "Make " + num + " dush-4-live-3 at same time.";
                 value = info != null ? " #(" + info.Dush4_Live3 + "/" + num + ")" : string.Empty;
                 break;
             case ChallengeCondition.Dush4_Dush4:
-                A = IsChinese ? "同时形成" + num + "个双冲四" : "Make " + num + " double dush-4 at same time.";
+                goal = IsChinese ? "同时形成" + num + "个双冲四" : "Make " + num + " double dush-4 at same time.";
                 value = info != null ? " #(" + info.Dush4_Dush4 + " / " + num + ")" : string.Empty;
                 break;
         }
-        return A + (showPropress ? value : string.Empty);
+        return goal + (showProgress ? value : string.Empty);
     }
 
     private int GetCornerCount(GomokuNote playerNote)
