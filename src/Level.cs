@@ -623,7 +623,7 @@ public class Level : CMDLevel
                     }
 
                     int price = m_ChallengeData[chID].UnlockPrice;
-                    bool afford = (int)coin >= price;
+                    bool afford = coin >= price;
                     string name = IsChinese ? m_ChallengeData[chID].NameChinese : m_ChallengeData[chID].Name;
                     string text = string.Empty;
 
@@ -985,7 +985,7 @@ public class Level : CMDLevel
                             yield return new WaitForSeconds(0.25f);
 
                             int price = m_Skins[i].UnlockPrice;
-                            bool afford = (int)coin >= price;
+                            bool afford = coin >= price;
                             string name = IsChinese ? m_Skins[i].NameChinese : m_Skins[i].Name;
                             string text = string.Empty;
 
@@ -1171,7 +1171,7 @@ public class Level : CMDLevel
         // pays the no-stake reward.
         if (isSingle)
         {
-            if ((int)coin >= gamble)
+            if (coin >= gamble)
             {
                 reward = GetReward(gamble);
                 gambled = true;
@@ -1389,8 +1389,8 @@ public class Level : CMDLevel
                         // on. Undo is free in two-player games.
                         int undoCost = (isSingle || isChallenge) ? (undoNum * 10) : 0;
                         string costStr = undoCost == 0 ? string.Empty : (IsChinese ? " 金币 -" : " Coin -") + undoCost.ToString();
-                        string labelUndo = (int)coin >= undoCost ? (IsChinese ? "确认悔棋?" : "Undo really?") + costStr : (IsChinese ? "金币不足" : "Not enough coin.");
-                        yield return ConfirmWindow(((int)coin >= undoCost), labelUndo, (int)coin >= undoCost ? IsChinese ? " 取 消 " : " Cancel " : IsChinese ? " 确 认 " : " O K ", IsChinese ? " 确 认 " : " O K ", IsChinese ? 2 : 0, IsChinese ? 2 : 0, () =>
+                        string labelUndo = coin >= undoCost ? (IsChinese ? "确认悔棋?" : "Undo really?") + costStr : (IsChinese ? "金币不足" : "Not enough coin.");
+                        yield return ConfirmWindow((coin >= undoCost), labelUndo, coin >= undoCost ? IsChinese ? " 取 消 " : " Cancel " : IsChinese ? " 确 认 " : " O K ", IsChinese ? " 确 认 " : " O K ", IsChinese ? 2 : 0, IsChinese ? 2 : 0, () =>
                         {
                             Beep(1, 0.5f);
                         },
@@ -1819,9 +1819,9 @@ public class Level : CMDLevel
     {
         // A negative price is treated as 0, so a purchase can never add coins.
         price = Mathf.Max(price, 0);
-        if ((int)coin >= price)
+        if (coin >= price)
         {
-            coin = (int)coin - price;
+            coin = coin - price;
             SaveCoin();
             return true;
         }
@@ -1835,7 +1835,7 @@ public class Level : CMDLevel
     /// <returns></returns>
     private void Lost(int price)
     {
-        coin = (int)coin - price;
+        coin = coin - price;
         SaveCoin();
     }
 
@@ -1846,7 +1846,7 @@ public class Level : CMDLevel
     /// <returns></returns>
     private void Earn(int price)
     {
-        coin = (int)coin + price;
+        coin = coin + price;
         SaveCoin();
     }
 
@@ -1959,7 +1959,7 @@ public class Level : CMDLevel
                 case ChallengeCondition.Occupy:
                     // This is the player's share of the board as a percentage. On a 19x19 board
                     // (361 cells), 90 stones is about 24.9%.
-                    done = (((float)info.NoteNum / (float)(size * size)) * 100) >= subData.Num;
+                    done = (((float)info.NoteNum / (size * size)) * 100) >= subData.Num;
                     break;
                 case ChallengeCondition.OccupyCorner:
                     done = GetCornerCount(playerNote) >= subData.Num;
@@ -2272,7 +2272,7 @@ public class Level : CMDLevel
     private void PaintCoin(bool down = true, bool trim = false)
     {
         SetCursorColor(SkinUIFont);
-        string coinStr = trim && (int)coin > 999 ? "999+" : coin.ToString("00");
+        string coinStr = trim && coin > 999 ? "999+" : coin.ToString("00");
         if (IsChinese)
         {
             Log(Width - 7, down ? Height - 2 : 0, "币 ");
@@ -2558,7 +2558,7 @@ public class Level : CMDLevel
                 break;
             case ChallengeCondition.Occupy:
                 goal = IsChinese ? "占据棋盘" + num + "%以上空间" : "Occupy " + num + "% room or more.";
-                value = info != null ? " #(" + ((info.NoteNum * 100f / (float)(size * size)).ToString("00.0")) + "%)" : string.Empty;
+                value = info != null ? " #(" + ((info.NoteNum * 100f / (size * size)).ToString("00.0")) + "%)" : string.Empty;
                 break;
             case ChallengeCondition.OccupyCorner:
                 goal = IsChinese ? "占据" + num + "个角落" : "Occupy " + num + " coner.";
