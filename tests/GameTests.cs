@@ -7,15 +7,15 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Each job as a player plays it: through the host's scene, taps on cells and the printed screen.
+/// The game as a player plays it: through the host's scene, taps on cells and the printed screen.
 /// Menu cells: 1 Player (14, 17), Black (14, 17) then, 2 Players (14, 19), Challenge (14, 21),
 /// Option (12, 23), Skin (21, 23), ad (2, 29); Back (3, 29) on the other screens.
 /// </summary>
-public class JobTests : IDisposable
+public class GameTests : IDisposable
 {
     private readonly string prefsFolder = Path.Combine(Path.GetTempPath(), "gomoku-tests-" + Guid.NewGuid());
 
-    public JobTests()
+    public GameTests()
     {
         Application.persistentDataPath = prefsFolder;
     }
